@@ -75,16 +75,16 @@ namespace MelviRix.Math
         private void CalcAlarm(ref UInt16 status, double value, int level, DateTime time)
         {
             int type = alarmTypes[level];
-            double var = this.alarmValues[level];
+            double limit = this.alarmValues[level];
             double hys = this.alarmHysteresis[level];
             UInt16 mask = alarmMask[level];
 
             switch (type) {
                 case (int)AlarmComparsonTypes.OVERVALUE:
                     {
-                        if (value >= var) {
+                        if (value >= limit) {
                             status |= mask;
-                        } else if (value < (var - hys)) {
+                        } else if (value < (limit - hys)) {
                             status &= (UInt16)(~mask);
                         } else {
                             // OR only: a bit already set in the incoming status stays set inside
@@ -95,9 +95,9 @@ namespace MelviRix.Math
                     }
                 case (int)AlarmComparsonTypes.LIMITVALUE:
                     {
-                        if (value <= var) {
+                        if (value <= limit) {
                             status |= mask;
-                        } else if (value > (var + hys)) {
+                        } else if (value > (limit + hys)) {
                             status &= (UInt16)(~mask);
                         } else {
                             status |= (UInt16)(prevStatus & mask);
@@ -106,7 +106,7 @@ namespace MelviRix.Math
                     }
                 // DELAYOVERVALUE
                 case (int)AlarmComparsonTypes.DELAYOVERVALUE: {
-                    if (value >= var) {
+                    if (value >= limit) {
                         // On the first qualifying reading the start time is still MaxValue, so the
                         // elapsed time is negative and this is false.
                         if (IsAlarmOnOverTime(level, time)) {
@@ -127,7 +127,7 @@ namespace MelviRix.Math
                     }
                 // DELAYLIMITVALUE
                 case (int)AlarmComparsonTypes.DELAYLIMITVALUE: {
-                        if (value <= var) {
+                        if (value <= limit) {
                             if (IsAlarmOnOverTime(level, time)) {
                                 status |= mask;
                             } else {
@@ -145,13 +145,13 @@ namespace MelviRix.Math
                         if (!double.IsNaN(prevValue))
                         {
                             // Compares against the previous reading, e.g. 10 then 13 gives diff 3,
-                            // which alarms if the value is 3 or less.
+                            // which alarms if the limit is 3 or less.
                             double diff = value - prevValue;
-                            if (diff >= var)
+                            if (diff >= limit)
                             {
                                 status |= mask;
                             }
-                            else if (diff < var)
+                            else if (diff < limit)
                             {
                                 status &= (UInt16)(~mask);
                             }
@@ -173,11 +173,11 @@ namespace MelviRix.Math
                         {
                             // Positive for a fall, e.g. 13 then 10 gives diff 3.
                             double diff = prevValue - value;
-                            if (diff >= var)
+                            if (diff >= limit)
                             {
                                 status |= mask;
                             }
-                            else if (diff < var)
+                            else if (diff < limit)
                             {
                                 status &= (UInt16)(~mask);
                             }
